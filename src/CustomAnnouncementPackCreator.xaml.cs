@@ -439,6 +439,8 @@ namespace MelbeRa {
                         comboBox.SelectedIndex = comboBox.Items.Count - 1;
                     } else {
                         comboBox.SelectedIndex = 0;
+                        tag.CustomFile = null;
+                        UpdateComboBoxCustomFileName(comboBox);
                     }
                 } else {
                     // Picking a stock option discards any earlier custom file and restores the
@@ -493,6 +495,8 @@ namespace MelbeRa {
                     if (comboBox.Items.Count > 0) {
                         comboBox.SelectedIndex = 0;
                     }
+                    tag.CustomFile = null;
+                    UpdateComboBoxCustomFileName(comboBox);
                 }
             }
         }
