@@ -554,8 +554,8 @@ namespace MelbeRa {
                 // The zip is made from foldDestPath, so the pack sits in a subfolder of the same
                 // name within it.
                 foldDestPath = dialog.FileName + "\\" + folderName + "\\";
-                Directory.CreateDirectory(foldDestPath + "\\" + folderName);
             }
+            Directory.CreateDirectory(foldDestPath + "\\" + folderName);
 
             File.WriteAllText(foldDestPath + "\\" + folderName + "\\CustomAnnouncementPack.json", json);
 
