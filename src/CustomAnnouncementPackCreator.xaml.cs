@@ -193,8 +193,8 @@ namespace MelbeRa {
             Width = SystemParameters.PrimaryScreenWidth * 0.8;
             var workArea = SystemParameters.WorkArea;
             Height = workArea.Height;
-            Left = 0;
-            Top = 0;
+            Left = Properties.Settings.Default.CustomAnnouncementPackCreatorLeft;
+            Top = Properties.Settings.Default.CustomAnnouncementPackCreatorTop;
             ResizeMode = ResizeMode.CanResizeWithGrip;
 
             var mainStackPanel = new StackPanel {
@@ -619,8 +619,7 @@ namespace MelbeRa {
         }
 
         private void Window_Closing(object sender, CancelEventArgs e) {
-            // Saves the window position when the window closes; the constructor shown here does
-            // not read it back.
+            // Saves the window position when the window closes; the constructor reads it back.
             Properties.Settings.Default.CustomAnnouncementPackCreatorLeft = this.Left;
             Properties.Settings.Default.CustomAnnouncementPackCreatorTop = this.Top;
             Properties.Settings.Default.Save();
