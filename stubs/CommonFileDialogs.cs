@@ -20,9 +20,9 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         public CommonFileDialogFilter(string displayName, string extensionList)
         {
-            // ".zip" and "*.ogg" both become the pattern "*.zip" or "*.ogg".
-            string patterns = string.Join(";", extensionList.Split(',', ';').Select(extension => "*." + extension.Trim().TrimStart('*', '.')));
-            Filter = displayName + " (" + patterns + ")|" + patterns;
+            // The callers pass one extension, as ".zip" or as "*.ogg"; both become a "*.ext" pattern.
+            string pattern = "*." + extensionList.TrimStart('*', '.');
+            Filter = displayName + " (" + pattern + ")|" + pattern;
         }
     }
 
