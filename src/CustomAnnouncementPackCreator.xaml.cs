@@ -377,9 +377,8 @@ namespace MelbeRa {
                         tag.CustomFile = Path.Combine(folder, Path.GetFileName(value));
                         UpdateComboBoxCustomFileName(comboBox);
                         comboBox.SelectedIndex = comboBox.Items.Count - 1;
-                    } else {
-                        // A stock name that is no longer in the list gives -1, which leaves the
-                        // combo with no selection.
+                    } else if (comboBox.Items.Contains(value)) {
+                        // A stock name that is no longer in the list keeps the default selection.
                         comboBox.SelectedIndex = comboBox.Items.IndexOf(value);
                     }
                 }
@@ -513,6 +512,11 @@ namespace MelbeRa {
                     --i;
                 }
             }
+            // An empty folder name would put the pack into the picked folder itself.
+            if (folderName.Length == 0) {
+                MessageBox.Show("Please enter a title with letters or digits; the pack's folder is named after it.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             var pack = new Dictionary<string, string> { { "Title", title } };
 
             for (int i = 1; i < FieldTypes.Count; i++) {
@@ -551,8 +555,8 @@ namespace MelbeRa {
                     return;
                 }
 
-                // The zip is made from foldDestPath, so the pack sits in a subfolder of the same
-                // name within it.
+                // The pack sits in a subfolder of the same name within it, with its zip beside
+                // the pack.
                 foldDestPath = dialog.FileName + "\\" + folderName + "\\";
             }
             Directory.CreateDirectory(foldDestPath + "\\" + folderName);
@@ -576,8 +580,9 @@ namespace MelbeRa {
             }
 
             zipDestPath = foldDestPath + "\\" + folderName + ".zip";
-            // The archive is built in a temp file because it is made from foldDestPath, where the
-            // final zip lives. The old zip is deleted first so it is not packed into the new one.
+            // The archive holds only the pack's folder, under its own name, so a pack edited inside
+            // Announcements does not pack its neighbours. It is built in a temp file that then
+            // replaces the old zip.
             var tempZipDestPath = Path.GetTempFileName();
 
             try {
@@ -586,7 +591,7 @@ namespace MelbeRa {
                 // already exists.
                 File.Delete(tempZipDestPath);
 
-                ZipFile.CreateFromDirectory(foldDestPath, tempZipDestPath);
+                ZipFile.CreateFromDirectory(foldDestPath + "\\" + folderName, tempZipDestPath, CompressionLevel.Optimal, true);
                 File.Move(tempZipDestPath, zipDestPath);
 
                 MessageBox.Show("Successfully created/edited custom announcement pack.");

@@ -127,11 +127,21 @@ namespace MelbeRa
             }
 
             string configPath = Path.Combine(p2AnnouncementsPath, "config.cfg");
-            // config.cfg is assumed to exist once the zip is extracted; a missing or unparsable
-            // file throws here, with no message box around it.
-            string configText = File.ReadAllText(configPath);
-            var jsonOptions = new JsonDocumentOptions { AllowTrailingCommas = true };
-            var root = JsonDocument.Parse(configText, jsonOptions).RootElement;
+            // config.cfg is expected to exist once the zip is extracted; a missing or unparsable
+            // file is reported and nothing is changed.
+            string configText;
+            JsonElement root;
+            try
+            {
+                configText = File.ReadAllText(configPath);
+                var jsonOptions = new JsonDocumentOptions { AllowTrailingCommas = true };
+                root = JsonDocument.Parse(configText, jsonOptions).RootElement;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Could not read {configPath}: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
             // Check if the pack already exists in the config
             int foundIndex = -1;
@@ -210,6 +220,11 @@ namespace MelbeRa
             // its own.
             int startJsonIndex = startPackXReadme + 1;
             int endJsonIndex = readmeFileText.FindIndex(startJsonIndex, s => s.Contains('}'));
+            if (endJsonIndex == -1)
+            {
+                MessageBox.Show("The PackX description section has no closing '}'.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             var customPackInfo = readmeFileText.GetRange(startJsonIndex, endJsonIndex - startJsonIndex);
 
             // Splitting on the config's own line ending keeps the file's lines intact;
@@ -219,9 +234,9 @@ namespace MelbeRa
             if (foundIndex != -1)
             {
                 // Everything between the PackN line and its closing '}' is replaced, so an
-                // existing entry is updated in place and keeps its number. Contains also matches
-                // Pack1 when looking for Pack10's neighbours, e.g. Pack1 is found inside "Pack12".
-                int insertIndex = config.FindIndex(s => s.Contains($"Pack{foundIndex}")) + 1;
+                // existing entry is updated in place and keeps its number. The line must start with
+                // the quoted key, so a value such as "MyPack1/a.ogg" or a "Pack12" line is not taken.
+                int insertIndex = config.FindIndex(s => s.Trim().StartsWith($"\"Pack{foundIndex}\"")) + 1;
                 while (!config[insertIndex].Contains('}'))
                 {
                     config.RemoveAt(insertIndex);
@@ -277,9 +292,19 @@ namespace MelbeRa
             string folderPath = dialog.FileName;
             string folderName = Path.GetFileName(folderPath);
             string configPath = Path.Combine(p2AnnouncementsPath, "config.cfg");
-            string configText = File.ReadAllText(configPath);
-            var jsonOptions = new JsonDocumentOptions { AllowTrailingCommas = true };
-            var root = JsonDocument.Parse(configText, jsonOptions).RootElement;
+            string configText;
+            JsonElement root;
+            try
+            {
+                configText = File.ReadAllText(configPath);
+                var jsonOptions = new JsonDocumentOptions { AllowTrailingCommas = true };
+                root = JsonDocument.Parse(configText, jsonOptions).RootElement;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Could not read {configPath}: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
             // Check if the pack already exists in the config
             int foundIndex = -1;
@@ -334,7 +359,7 @@ namespace MelbeRa
             }
 
             var config = configText.Split(configText.Contains("\r\n") ? "\r\n" : "\n", StringSplitOptions.None).ToList();
-            int removeIndex = config.FindIndex(s => s.Contains($"Pack{foundIndex}"));
+            int removeIndex = config.FindIndex(s => s.Trim().StartsWith($"\"Pack{foundIndex}\""));
             while (!config[removeIndex].Contains('}'))
             {
                 config.RemoveAt(removeIndex);
@@ -356,9 +381,9 @@ namespace MelbeRa
             }
 
             File.WriteAllLines(configPath, config);
-            // The folder is deleted only after config.cfg has been written, so a failed write
-            // leaves the pack files in place.
-            Directory.Delete(folderPath, true);
+            // The pack's own folder in Announcements is deleted, not the picked one, and only after
+            // config.cfg has been written, so a failed write leaves the pack files in place.
+            Directory.Delete(Path.Combine(p2AnnouncementsPath, folderName), true);
             MessageBox.Show("Announcement pack " + folderName + " removed successfully!");
         }
 
