@@ -4,7 +4,6 @@ using System.IO;
 using System.Security.Principal;
 using System.Windows;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace MelbeRa
 {

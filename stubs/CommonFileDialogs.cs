@@ -58,8 +58,3 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         }
     }
 }
-
-// App.xaml.cs names the Code Pack's Shell namespace; this program uses none of its types.
-namespace Microsoft.WindowsAPICodePack.Shell
-{
-}
