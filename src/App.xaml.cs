@@ -9,8 +9,8 @@ namespace MelbeRa
 {
     public class App : Application
     {
-        internal static readonly string P2DocumentsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Garberia");
-        private static readonly string crashReportPath = Path.Combine(P2DocumentsPath, "crashreport.txt");
+        internal static readonly string P2AppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Garberia");
+        private static readonly string crashReportPath = Path.Combine(P2AppDataPath, "crashreport.txt");
 
         /// <summary>
         /// WPF windows and the clipboard need a single-threaded apartment.

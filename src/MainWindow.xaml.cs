@@ -15,7 +15,7 @@ namespace MelbeRa
     public partial class MainWindow : Window
     {
         private readonly string BaseTitle = "MelbeRa";
-        private static readonly string p2AnnouncementsPath = Path.Combine(App.P2DocumentsPath, "Announcements");
+        private static readonly string p2AnnouncementsPath = Path.Combine(App.P2AppDataPath, "Announcements");
 
         public MainWindow()
         {
