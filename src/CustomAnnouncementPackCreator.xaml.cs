@@ -248,10 +248,10 @@ namespace MelbeRa {
             int itemIndex = 1;
             for (int colSet = 0; colSet < numColumnSets; colSet++) {
                 for (int row = 0; row < 26 && itemIndex < FieldTypes.Count; row++, itemIndex++) {
-                    var itemInfo = FieldTypes[itemIndex];
+                    var field = FieldTypes[itemIndex];
 
                     var label = new Label {
-                        Content = itemInfo,
+                        Content = field,
                         Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#cccccc")),
                         VerticalAlignment = VerticalAlignment.Center,
                         HorizontalAlignment = HorizontalAlignment.Left,
@@ -264,7 +264,7 @@ namespace MelbeRa {
                     grid.Children.Add(label);
 
                     var comboBox = new ComboBox {
-                        Name = ConvertFieldToName(itemInfo),
+                        Name = ConvertFieldToName(field),
                         Style = (Style)FindResource("CustomComboBoxStyle"),
                         Width = Double.NaN,
                         VerticalAlignment = VerticalAlignment.Center,
@@ -273,7 +273,7 @@ namespace MelbeRa {
 
                     // The field name's prefix decides the option list. The "Captain" prefix also
                     // drives the captain/non-captain split in the bulk handler.
-                    if (itemInfo.StartsWith("Captain")) {
+                    if (field.StartsWith("Captain")) {
                         foreach (var captainOption in DefaultCaptainOptions) {
                             comboBox.Items.Add(DefaultCaptainOptions[0]);
                         }
@@ -285,7 +285,7 @@ namespace MelbeRa {
                     // This must stay last. The code treats the last index as "custom file".
                     comboBox.Items.Add("Custom File...");
 
-                    comboBox.Tag = new ComboBoxTag(itemInfo, comboBox, null);
+                    comboBox.Tag = new ComboBoxTag(field, comboBox, null);
 
                     // Index 0 is the default voice; reset and a cancelled file pick both return
                     // here.
@@ -451,19 +451,19 @@ namespace MelbeRa {
 
             // A field combo changes only its own column's width. The bulk box is not in controls,
             // and it may have changed many fields, so every combo column (odd index) is resized.
-            var columnSizes = new List<int>();
+            var columnIndices = new List<int>();
             if (controls.Contains(comboBox)) {
-                columnSizes.Add((int)comboBox.GetValue(Grid.ColumnProperty));
+                columnIndices.Add((int)comboBox.GetValue(Grid.ColumnProperty));
             } else {
                 for (int i = 0; i < grid.ColumnDefinitions.Count / 2; i++) {
-                    columnSizes.Add(i * 2 + 1);
+                    columnIndices.Add(i * 2 + 1);
                 }
             }
 
-            foreach (var columnSize in columnSizes) {
+            foreach (var columnIndex in columnIndices) {
                 var maxWidth = 0.0;
                 for (var i = 0; i < controls.Count; i++) {
-                    if (controls[i] is ComboBox otherComboBox && (int)otherComboBox.GetValue(Grid.ColumnProperty) == columnSize) {
+                    if (controls[i] is ComboBox otherComboBox && (int)otherComboBox.GetValue(Grid.ColumnProperty) == columnIndex) {
                         // Clearing the fixed width first lets Measure report the content's size,
                         // not the last width that was set. Otherwise columns could never shrink.
                         otherComboBox.Width = Double.NaN;
@@ -477,10 +477,10 @@ namespace MelbeRa {
 
                 // Ten pixels of slack beyond the widest combo, then every combo in the column gets
                 // that same width.
-                this.grid.ColumnDefinitions[columnSize].Width = new GridLength(maxWidth + 10.0);
+                this.grid.ColumnDefinitions[columnIndex].Width = new GridLength(maxWidth + 10.0);
 
                 for (var i = 0; i < controls.Count; i++) {
-                    if (controls[i] is ComboBox otherComboBox && (int)otherComboBox.GetValue(Grid.ColumnProperty) == columnSize) {
+                    if (controls[i] is ComboBox otherComboBox && (int)otherComboBox.GetValue(Grid.ColumnProperty) == columnIndex) {
                         otherComboBox.Width = maxWidth;
                     }
                 }
@@ -540,11 +540,11 @@ namespace MelbeRa {
             });
 
             string zipDestPath;
-            string foldDestPath;
+            string folderDestPath;
             if (Folder != null) {
                 // When editing, output goes next to the loaded folder, into a subfolder named from
                 // the current title. A changed title therefore writes a new folder.
-                foldDestPath = Path.GetFullPath(Path.Combine(Folder, ".."));
+                folderDestPath = Path.GetFullPath(Path.Combine(Folder, ".."));
             } else {
                 var dialog = new CommonOpenFileDialog {
                     IsFolderPicker = true,
@@ -557,11 +557,11 @@ namespace MelbeRa {
 
                 // The pack sits in a subfolder of the same name within it, with its zip beside
                 // the pack.
-                foldDestPath = dialog.FileName + "\\" + folderName + "\\";
+                folderDestPath = dialog.FileName + "\\" + folderName + "\\";
             }
-            Directory.CreateDirectory(foldDestPath + "\\" + folderName);
+            Directory.CreateDirectory(folderDestPath + "\\" + folderName);
 
-            File.WriteAllText(foldDestPath + "\\" + folderName + "\\CustomAnnouncementPack.json", json);
+            File.WriteAllText(folderDestPath + "\\" + folderName + "\\CustomAnnouncementPack.json", json);
 
             for (int i = 1; i < FieldTypes.Count; i++) {
                 var field = FieldTypes[i];
@@ -569,17 +569,17 @@ namespace MelbeRa {
                 var tag = (ComboBoxTag)comboBox.Tag;
 
                 if (tag.CustomFile != null) {
-                    string fnew_name = $@"{foldDestPath}\{folderName}\{Path.GetFileName(tag.CustomFile)}";
+                    string destinationFile = $@"{folderDestPath}\{folderName}\{Path.GetFileName(tag.CustomFile)}";
 
                     // This skips the copy when the file is already at its destination, as it is
                     // when it came from the loaded pack. Copying a file onto itself throws.
-                    if (tag.CustomFile != fnew_name) {
-                        File.Copy(tag.CustomFile, fnew_name, overwrite: true);
+                    if (tag.CustomFile != destinationFile) {
+                        File.Copy(tag.CustomFile, destinationFile, overwrite: true);
                     }
                 }
             }
 
-            zipDestPath = foldDestPath + "\\" + folderName + ".zip";
+            zipDestPath = folderDestPath + "\\" + folderName + ".zip";
             // The archive holds only the pack's folder, under its own name, so a pack edited inside
             // Announcements does not pack its neighbours. It is built in a temp file that then
             // replaces the old zip.
@@ -591,7 +591,7 @@ namespace MelbeRa {
                 // already exists.
                 File.Delete(tempZipDestPath);
 
-                ZipFile.CreateFromDirectory(foldDestPath + "\\" + folderName, tempZipDestPath, CompressionLevel.Optimal, true);
+                ZipFile.CreateFromDirectory(folderDestPath + "\\" + folderName, tempZipDestPath, CompressionLevel.Optimal, true);
                 File.Move(tempZipDestPath, zipDestPath);
 
                 MessageBox.Show("Successfully created/edited custom announcement pack.");
