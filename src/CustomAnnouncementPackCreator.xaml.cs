@@ -191,8 +191,7 @@ namespace MelbeRa {
             InitializeComponent();
             WindowState = WindowState.Maximized;
             Width = SystemParameters.PrimaryScreenWidth * 0.8;
-            var workArea = SystemParameters.WorkArea;
-            Height = workArea.Height;
+            Height = SystemParameters.WorkArea.Height;
             Left = Properties.Settings.Default.CustomAnnouncementPackCreatorLeft;
             Top = Properties.Settings.Default.CustomAnnouncementPackCreatorTop;
             ResizeMode = ResizeMode.CanResizeWithGrip;
@@ -236,12 +235,10 @@ namespace MelbeRa {
             grid = new Grid();
 
             for (int i = 0; i < numColumnSets * 2; ++i) {
-                var column = new ColumnDefinition();
-                grid.ColumnDefinitions.Add(column);
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
             }
             for (int i = 0; i < 26; i++) {
-                var rowDefinition = new RowDefinition();
-                grid.RowDefinitions.Add(rowDefinition);
+                grid.RowDefinitions.Add(new RowDefinition());
             }
 
             // Starts at 1 to skip "Title".
@@ -529,9 +526,7 @@ namespace MelbeRa {
                     // entry.
                     pack[field] = folderName + "/" + Path.GetFileName(tag.CustomFile);
                 } else {
-                    var selectedItem = comboBox.SelectedItem;
-                    var key = selectedItem.ToString();
-                    pack[field] = key;
+                    pack[field] = comboBox.SelectedItem.ToString();
                 }
             }
 
