@@ -272,7 +272,7 @@ namespace MelbeRa {
                     // drives the captain/non-captain split in the bulk handler.
                     if (field.StartsWith("Captain")) {
                         foreach (var captainOption in DefaultCaptainOptions) {
-                            comboBox.Items.Add(DefaultCaptainOptions[0]);
+                            comboBox.Items.Add(captainOption);
                         }
                     } else {
                         foreach (var attendantOption in DefaultFlightAttendantOptions) {
@@ -292,9 +292,6 @@ namespace MelbeRa {
                     comboBox.SetValue(Grid.RowProperty, row);
                     comboBox.SetValue(Grid.ColumnProperty, colSet * 2 + 1);
                     comboBox.Margin = new Thickness(2);
-
-                    Grid.SetRow(comboBox, row);
-                    Grid.SetColumn(comboBox, colSet * 2 + 1);
                     grid.Children.Add(comboBox);
 
                     controls.Add(comboBox);
